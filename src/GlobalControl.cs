@@ -470,7 +470,7 @@ public class GlobalControl : MonoBehaviour {
             // Stamina is the base value, doubled when skin 16 is equipped and doubled again while
             // the stamina booster runs. For example, base 10 with both gives 40. originalStamina
             // is the value the bar counts as full.
-            stamina = ((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1)) *( ES2.Exists("staminaBooster") ? 2 : 1));
+            stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1)) *( ES2.Exists("staminaBooster") ? 2 : 1));
             originalStamina = stamina;
         }
         updateUpgradeBtns();
@@ -607,7 +607,7 @@ public class GlobalControl : MonoBehaviour {
     /// </summary>
     public void giveGameoverMoney(int i) {
         iOSHapticController.instance.TriggerImpactMedium();
-        ES2.Save(ES2.Exists("moneyEarned") ? (ES2.Load<int>("moneyEarned") + (((int)(distance*_gameStats.reward * i))) * ((ES2.Exists("coinBooster") ? 2 : 1))) : (((int)(distance*_gameStats.reward * i))) * ((ES2.Exists("coinBooster") ? 2 : 1)), "moneyEarned");
+        ES2.Save(ES2.Exists("moneyEarned") ? (ES2.Load<int>("moneyEarned") + (((int)((makeLevelsContinous ? realDistance : distance)*_gameStats.reward * i))) * ((ES2.Exists("coinBooster") ? 2 : 1))) : (((int)((makeLevelsContinous ? realDistance : distance)*_gameStats.reward * i))) * ((ES2.Exists("coinBooster") ? 2 : 1)), "moneyEarned");
         money += (makeLevelsContinous ? realDistance : distance) * _gameStats.reward * i * (ES2.Exists("coinBooster") ? 2 : 1);
         ES2.Save(money, "money");
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
@@ -794,7 +794,7 @@ public class GlobalControl : MonoBehaviour {
             temp -= cost;
             while (temp >= 0) {
                 notificationBadges[0].transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "" + affordable;
-                cost = _gameStats.baseRewardCost * System.Math.Pow(_gameStats.rewardCostMultiplier, _gameStats.rewardLevel + affordable + 1);
+                cost = _gameStats.baseStaminaCost * System.Math.Pow(_gameStats.staminaCostMultiplier, _gameStats.staminaLevel + affordable + 1);
                 temp -= cost;
                 affordable++;
             }
@@ -907,7 +907,7 @@ public class GlobalControl : MonoBehaviour {
         staminaCostLabel.text = "$ " + abbrevationUtility.convert(_gameStats.staminaCost);
         staminaLevelLabel.text = "" + _gameStats.staminaLevel;
         //--------------
-        stamina = ((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
+        stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
         originalStamina = stamina;
     }
 
@@ -978,7 +978,7 @@ public class GlobalControl : MonoBehaviour {
         menuSkinTrialPanel.SetActive(false);
         // Only skin 16 changes stamina, so it is recalculated only for that skin.
         if (id == 16) {
-            stamina = ((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
+            stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
             originalStamina = stamina;
         }
         StartGame();
