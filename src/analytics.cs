@@ -38,16 +38,14 @@ public class analytics : MonoBehaviour
 
         if (!isChineseVersion)
         {
-            var eventDictionary = new Dictionary<string, string>();
-            // The level defaults to 1 when none has been saved yet.
-            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : 1.ToString();
-            // This is sent before consent is loaded below, so it depends on whatever value
-            // analyticAllowed already holds.
-            instance.trackEvent("gt_log_in", eventDictionary, "appsflyer");
-
             // Consent defaults to false when the key is absent. The Chinese branch always allows
             // analytics.
             analyticAllowed = ES2.Exists("gdpr?tag=analyticTracking") ? ES2.Load<bool>("gdpr?tag=analyticTracking") : false;
+
+            var eventDictionary = new Dictionary<string, string>();
+            // The level defaults to 1 when none has been saved yet.
+            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : 1.ToString();
+            instance.trackEvent("gt_log_in", eventDictionary, "appsflyer");
 
             if (analyticAllowed)
             {
@@ -56,12 +54,11 @@ public class analytics : MonoBehaviour
         }
         else
         {
+            analyticAllowed = true;
 
             var eventDictionary = new Dictionary<string, string>();
             eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : 1.ToString();
             instance.trackEvent("gt_log_in", eventDictionary, "tiktok");
-
-            analyticAllowed = true;
         }
 
     }
