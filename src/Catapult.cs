@@ -11,7 +11,7 @@ public class Catapult : MonoBehaviour
     public void launchNow()
     {
         character.transform.position = transform.position;
-        character.gameObject.SetActive(true);
         character.rb.velocity = launchVelocity;
+        character.gameObject.SetActive(true);
     }
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The flying body. It stays inactive on the catapult until launchNow, so velMag reads as moving
-/// until its first physics step and a round cannot end while it waits.
+/// The flying body. It stays inactive on the catapult until launchNow; velMag reads as moving
+/// while it waits, so a round cannot end before the launch, and from then on it is the body's speed.
 /// </summary>
 public class Character : MonoBehaviour
 {
@@ -12,6 +12,11 @@ public class Character : MonoBehaviour
     public bool splatted;
     public float jetpackTime;
     public double flyTime;
+
+    void Awake()
+    {
+        velMag = rb.velocity.magnitude;
+    }
 
     void FixedUpdate()
     {
