@@ -104,13 +104,16 @@ public class JobTests : Play
     public void CollectingThePayoutSavesTheMoneyAndRestartsTheScene()
     {
         Ready(chinese: true);
-        Round();
+        Launch();
+        Wait(5);
+        Gc.character.splatted = true;
+        Wait(1.7f);
         GlobalControl before = Gc;
         double payout = Gc.realDistance * 0.5;
         Tap("GameController", "giveGameoverMoney", "1");
         Assert.Equal(250 + payout, Saved<double>("money"), 3);
         Assert.Equal((int)payout, Saved<int>("moneyEarned"));
-        Assert.Contains($"gt_get_coins {{\"lev\":\"1\",\"coin_type\":\"coin\",\"method\":\"game over reward\",\"coin_num\":\"{(int)payout}\"", Log);
+        Assert.Contains($"gt_get_coins {{\"lev\":\"2\",\"coin_type\":\"coin\",\"method\":\"game over reward\",\"coin_num\":\"{(int)payout}\"", Log);
         Wait(0.9f);
         Assert.Same(before, Gc);
         Wait(0.2f);

@@ -26,7 +26,10 @@ public abstract class Play : IDisposable
     {
         Console.SetOut(screen);
         Environment.SetEnvironmentVariable("LIGHTGAME_AB_CONFIG", null);
-        Directory.Delete(save, true);
+        if (Directory.Exists(save))
+        {
+            Directory.Delete(save, true);
+        }
         Assert.DoesNotContain("Exception", Log);
     }
 
