@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => base.GetHashCode();
 
-        public override string ToString() => name;
-
         /// <summary>
         /// Copies the original's whole object, with its children and components; references between
         /// them point into the copy. The copy joins the running scene.
@@ -50,22 +48,7 @@ namespace UnityEngine
             return (T)map[original];
         }
 
-        public static void Destroy(Object o)
-        {
-            if (o is GameObject go)
-            {
-                go.DestroyTree();
-            }
-            else if (o is Component c)
-            {
-                c.destroyed = true;
-                c.gameObject.components.Remove(c);
-            }
-            else if (!(o is null))
-            {
-                o.destroyed = true;
-            }
-        }
+        public static void Destroy(Object o) => ((GameObject)o).DestroyTree();
 
         public static void DontDestroyOnLoad(Object o)
         {
@@ -217,8 +200,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-
-        internal override Component Copy() => throw new InvalidOperationException("a Transform is copied with its GameObject");
     }
 
     public class Behaviour : Component

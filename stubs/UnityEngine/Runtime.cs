@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.deltaTime;
         public static float fixedDeltaTime => Engine.FixedStep;
-        public static float time => (float)Engine.time;
     }
 
     public enum KeyCode
