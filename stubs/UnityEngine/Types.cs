@@ -116,9 +116,9 @@ namespace UnityEngine
             set => SetColor("_Color", value);
         }
 
-        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : new Color(1, 1, 1, 1);
+        internal Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : new Color(1, 1, 1, 1);
 
-        public void SetColor(string name, Color value) => colors[name] = value;
+        internal void SetColor(string name, Color value) => colors[name] = value;
     }
 
     public static class RenderSettings
@@ -184,20 +184,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Each physics step: gravity and drag on a body that isn't kinematic, then it moves. No collisions.</summary>
+    /// <summary>Each physics step: gravity and drag on the body, then it moves. No collisions.</summary>
     public class Rigidbody : Component
     {
         public Vector3 velocity;
         public bool useGravity = true;
         public float drag;
-        public bool isKinematic;
 
         internal void Step(float dt)
         {
-            if (isKinematic)
-            {
-                return;
-            }
             if (useGravity)
             {
                 velocity += new Vector3(0, -9.81f, 0) * dt;
