@@ -51,7 +51,7 @@ public static class Scene
         body.transform.position = catapult.transform.position;
         Rigidbody rb = body.AddComponent<Rigidbody>();
         rb.useGravity = false;
-        rb.drag = 0.3f;
+        rb.drag = 0.06f;
         Character character = body.AddComponent<Character>();
         character.rb = rb;
         Catapult launcher = catapult.AddComponent<Catapult>();

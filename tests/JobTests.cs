@@ -66,19 +66,19 @@ public class JobTests : Play
         Assert.False(Shown("launchHint"));
         Tap("catapult", "launchNow");
         Wait(2);
-        Assert.Equal("60 m", Text("distanceText"));
-        Assert.Equal(0.6f, Find("levelBar").GetComponent<Slider>().value, 2);
+        Assert.Equal("75 m", Text("distanceText"));
+        Assert.Equal(0.75f, Find("levelBar").GetComponent<Slider>().value, 2);
         Assert.Equal(Gc.highScore, Saved<float>("highScore"));
         Assert.True(Gc.wind.volume > 0.1f);
         Assert.InRange(Gc.staminaBar.fillAmount, 0.82f, 0.83f);
-        Wait(12);
+        Wait(34);
         Assert.False(Shown("gameoverPanel"));
-        Wait(4);
+        Wait(2);
         Assert.True(Shown("gameoverPanel"));
-        Assert.Equal("$65", Text("payoutLabel"));
-        Assert.Equal("$131", Text("doubleLabel"));
+        Assert.Equal("$201", Text("payoutLabel"));
+        Assert.Equal("$403", Text("doubleLabel"));
         Assert.Equal(1, Saved<int>("gamePlayCount"));
-        Assert.Contains("gt_end_play {\"lev\":\"2\",\"result\":\"fail\"", Log);
+        Assert.Contains("gt_end_play {\"lev\":\"4\",\"result\":\"fail\"", Log);
         Assert.Contains("[haptic] notification Error", Log);
     }
 
@@ -87,7 +87,7 @@ public class JobTests : Play
     {
         Ready(chinese: true);
         Launch();
-        Wait(5);
+        Wait(3);
         Assert.Contains("gt_levelup {\"lev\":\"1\"", Log);
         Assert.Contains("gt_end_play {\"lev\":\"1\",\"result\":\"success\"", Log);
         Assert.Equal(2, Saved<int>("level"));
@@ -361,7 +361,7 @@ public class JobTests : Play
         Wait(0.5f);
         Assert.True(Shown("gamePanel") && Shown("character"));
         GlobalControl first = Gc;
-        Wait(20);
+        Wait(40);
         Assert.NotSame(first, Gc);
         Assert.True(Shown("character"));
         Assert.False(Shown("gameoverPanel"));

@@ -274,4 +274,20 @@ public class RuleTests : Play
         Assert.Equal(splat, !Shown("character"));
         Assert.Equal(!splat, Log.Contains("[sound] holeFallSnd"));
     }
+
+    [Fact]
+    public void AStaminaUpgradeMakesTheNextFlightLonger()
+    {
+        ES2.Save(1000d, "money");
+        Ready();
+        Launch();
+        Wait(40);
+        double first = Gc.realDistance;
+        Collect();
+        Tap("GameController", "upgradeStat", "3");
+        Launch();
+        Wait(40);
+        Assert.True(Shown("gameoverPanel"));
+        Assert.True(Gc.realDistance > first + 10);
+    }
 }
