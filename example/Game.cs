@@ -36,8 +36,8 @@ public static class Game
                 Engine.Press(key);
                 Engine.Run(Engine.FrameTime);
                 break;
-            case "look":
-                Console.Write(Look());
+            case "look" when words.Length <= 2:
+                Console.Write(Look(words.ElementAtOrDefault(1)));
                 break;
             case "quit":
                 return false;
@@ -51,6 +51,12 @@ public static class Game
     /// <summary>What a button's click does: calls that public method on the object's component.</summary>
     public static void Tap(string objectName, string method, string argument = null)
     {
+        if (Scene.Buttons.TryGetValue($"{objectName} {method} {argument}".TrimEnd(), out string button) &&
+            !Find(button).GetComponent<Button>().interactable)
+        {
+            Console.WriteLine($"{button} is locked");
+            return;
+        }
         GameObject target = Find(objectName);
         MethodInfo info = target?.GetComponents<MonoBehaviour>()
             .Select(c => c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance))
@@ -72,11 +78,23 @@ public static class Game
         }
     }
 
-    /// <summary>What the screen shows: the active panels, their texts, bars and buttons.</summary>
-    public static string Look()
+    /// <summary>
+    /// What the screen shows: the active panels, their texts, bars and buttons; or one object, shown
+    /// or hidden, with its position and its shown children.
+    /// </summary>
+    public static string Look(string objectName = null)
     {
         var screen = new StringBuilder();
-        Describe(GameObject.Find("Canvas").transform, 0, screen);
+        GameObject target = objectName == null ? GameObject.Find("Canvas") : Find(objectName);
+        if (target == null)
+        {
+            return $"nothing named {objectName}\n";
+        }
+        if (objectName != null)
+        {
+            screen.AppendLine($"{target.name} ({(target.activeInHierarchy ? "shown" : "hidden")}) at {target.transform.position}");
+        }
+        Describe(target.transform, objectName == null ? 0 : 1, screen);
         return screen.ToString();
     }
 

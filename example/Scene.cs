@@ -1,5 +1,6 @@
 // The game's scene (build index 0), made in code as the engine would load it: the real classes,
 // with the inspector values and references that the scene holds. Art is left blank.
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -9,6 +10,17 @@ public static class Scene
 {
     /// <summary>Set by a development build, as the build settings would.</summary>
     public static bool DevBuild;
+
+    /// <summary>The button that a tap goes through, where the game locks that button.</summary>
+    public static readonly Dictionary<string, string> Buttons = new Dictionary<string, string>
+    {
+        ["gdprPanel setGDPR"] = "gdprPlayBtn",
+        ["GameController upgradeStat 1"] = "powerBtn",
+        ["GameController upgradeStat 2"] = "rewardBtn",
+        ["GameController upgradeStat 3"] = "staminaBtn",
+        ["GameController showRewardedAd coinBooster"] = "coinBoosterBtn",
+        ["GameController showRewardedAd staminaBooster"] = "staminaBoosterBtn"
+    };
 
     public static void Build()
     {

@@ -15,7 +15,8 @@ public class JobTests : Play
         Tap("gdprPanel", "showGdprSettings");
         Tap("gdprPanel", "toggleAdTracking");
         Assert.True(Shown("adToggleOff"));
-        Assert.False(Find("gdprPlayBtn").GetComponent<Button>().interactable);
+        Tap("gdprPanel", "setGDPR");
+        Assert.False(ES2.Exists("gdpr?tag=adTracking"));
         Tap("gdprPanel", "togglePlayBtn");
         Assert.True(Find("gdprPlayBtn").GetComponent<Button>().interactable);
         Tap("gdprPanel", "setGDPR");

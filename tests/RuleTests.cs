@@ -183,6 +183,7 @@ public class RuleTests : Play
         Wait(0.1f);
         Assert.True(Shown("adToggleOff") && !Shown("adToggleOn") && Shown("analyticToggleOn"));
         Tap("gdprPanel", "toggleAdTracking");
+        Tap("gdprPanel", "togglePlayBtn");
         Tap("gdprPanel", "setGDPR");
         Assert.False(Shown("gdprPanel"));
         Assert.True(Saved<bool>("gdpr?tag=adTracking"));

@@ -33,6 +33,7 @@ namespace DarkTonic.PoolBoss
         /// <summary>Deactivates the object; one that this pool spawned waits there for reuse.</summary>
         public static void Despawn(Transform transToDespawn)
         {
+            System.Console.WriteLine("[PoolBoss] despawned " + transToDespawn.gameObject.name);
             transToDespawn.gameObject.SetActive(false);
             if (prefabOf.TryGetValue(transToDespawn, out Transform prefab))
             {

@@ -29,7 +29,7 @@ namespace UnityEngine
         internal static float deltaTime = FrameTime;
         internal static long frame;
         internal static System.Random random = new System.Random(0);
-        internal static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.productName);
+        internal static string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), Application.productName);
 
         internal class Invocation
         {
@@ -74,6 +74,11 @@ namespace UnityEngine
         /// </summary>
         public static void LoadScene(int buildIndex)
         {
+            if (!scenes.ContainsKey(buildIndex))
+            {
+                Debug.LogError($"Scene {buildIndex} can't be loaded: it is not in the build");
+                return;
+            }
             foreach (GameObject go in objects.Where(g => g.transform.parent == null && !g.kept).ToArray())
             {
                 go.DestroyTree();

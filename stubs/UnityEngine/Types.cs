@@ -24,6 +24,8 @@ namespace UnityEngine
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator *(Vector3 a, float f) => new Vector3(a.x * f, a.y * f, a.z * f);
+
+        public override string ToString() => FormattableString.Invariant($"({x:0.##}, {y:0.##}, {z:0.##})");
     }
 
     public struct Quaternion
@@ -165,7 +167,11 @@ namespace UnityEngine
 
         public EmissionModule emission => new EmissionModule(this);
 
-        public void Play() => isPlaying = emitting = true;
+        public void Play()
+        {
+            isPlaying = emitting = true;
+            Console.WriteLine($"[particles] {gameObject.name} plays at {transform.position}");
+        }
 
         public struct EmissionModule
         {
