@@ -666,6 +666,8 @@ public class GlobalControl : MonoBehaviour {
         Dictionary<string, string> dictionary = new Dictionary<string, string>();
         dictionary.Add("lev", curLvl.ToString());
         analytics.instance.trackEvent("gt_start_play", dictionary, "tiktok");
+        stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1)) *( ES2.Exists("staminaBooster") ? 2 : 1));
+        originalStamina = stamina;
         menuOn = false;
         menuPanel.SetActive(false);
         menuSkinTrialPanel.SetActive(false);
@@ -909,6 +911,7 @@ public class GlobalControl : MonoBehaviour {
         //--------------
         stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
         originalStamina = stamina;
+        updateUpgradeBtns();
     }
 
     public void showShop() {

@@ -94,7 +94,7 @@ public class JobTests : Play
         Assert.Equal(2, Saved<int>("level"));
         Assert.Equal("2", Text("levelLabel"));
         Assert.Equal("133 m", Text("targetLabel"));
-        Assert.Equal(Gc.skyboxBottomColor[1].g, RenderSettings.fogColor.g);
+        Assert.Equal(Gc.skyboxBottomColor[1], RenderSettings.fogColor);
         Assert.True(Shown("levelupImageChinese"));
         Assert.Contains("[sound] levelupSfx", Log);
         Assert.Contains("[haptic] notification Success", Log);

@@ -42,12 +42,14 @@ public class RuleTests : Play
     [Fact]
     public void BadgesCountTheUpgradesInARowThatTheMoneyCovers()
     {
-        ES2.Save(5000d, "money");
+        ES2.Save(3500d, "money");
         ES2.Save(5, "reward?tag=level");
         Ready();
-        Assert.Equal("3", Text("powerBadgeLabel"));
-        Assert.Equal("2", Text("rewardBadgeLabel"));
-        Assert.Equal("3", Text("staminaBadgeLabel"));
+        Assert.Equal("2", Text("powerBadgeLabel"));
+        Assert.Equal("1", Text("rewardBadgeLabel"));
+        Assert.Equal("2", Text("staminaBadgeLabel"));
+        Tap("GameController", "upgradeStat", "1");
+        Assert.Equal("1", Text("powerBadgeLabel"));
     }
 
     [Fact]
@@ -67,6 +69,26 @@ public class RuleTests : Play
             Wait(0.5f);
         }
         Assert.True(Shown("mask7") && !Shown("mask16"));
+    }
+
+    [Fact]
+    public void StaminaIsWorkedOutWhereTheRoundStarts()
+    {
+        ES2.Save(1, "staminaBooster");
+        Ready();
+        Assert.False(ES2.Exists("staminaBooster"));
+        Tap("GameController", "StartGame");
+        Assert.Equal(10, Gc.stamina);
+        Tap("Fader", "Fade", "0");
+        Wait(0.5f);
+        Tap("GameController", "showShop");
+        for (int i = 0; i < 16; i++)
+        {
+            Tap("skinPages", "NextScreen");
+        }
+        Tap("GameController", "equipMask");
+        Tap("GameController", "StartGame");
+        Assert.Equal(20, Gc.stamina);
     }
 
     [Fact]
