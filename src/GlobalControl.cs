@@ -416,9 +416,9 @@ public class GlobalControl : MonoBehaviour {
         if (makeLevelsContinous) {
             distance = 0;
         }
+        highScore = _gameStats.highScore;
         // The highscore bar shows highScore / xp.
         if (!makeLevelsContinous) {
-            highScore = _gameStats.highScore;
             highScoreLabel.text = highScore.ToString("F0") + " m";
             if (highScore > 0) {
                 highscoreBarSlider.gameObject.SetActive(true);

@@ -60,6 +60,7 @@ public class JobTests : Play
     [Fact]
     public void ARoundFliesUntilTheCharacterStopsThenShowsTheGameOver()
     {
+        ES2.Save(300f, "highScore");
         Ready(chinese: true);
         Tap("GameController", "StartGame");
         Assert.Contains("gt_start_play", Log);
@@ -69,7 +70,7 @@ public class JobTests : Play
         Wait(2);
         Assert.Equal("75 m", Text("distanceText"));
         Assert.Equal(0.75f, Find("levelBar").GetComponent<Slider>().value, 2);
-        Assert.Equal(Gc.highScore, Saved<float>("highScore"));
+        Assert.Equal(300f, Saved<float>("highScore"));
         Assert.True(Gc.wind.volume > 0.1f);
         Assert.InRange(Gc.staminaBar.fillAmount, 0.82f, 0.83f);
         Wait(34);
@@ -78,6 +79,7 @@ public class JobTests : Play
         Assert.True(Shown("gameoverPanel"));
         Assert.Equal("$201", Text("payoutLabel"));
         Assert.Equal("$403", Text("doubleLabel"));
+        Assert.Equal(Gc.realDistance, Saved<float>("highScore"));
         Assert.Equal(1, Saved<int>("gamePlayCount"));
         Assert.Contains("gt_end_play {\"lev\":\"4\",\"result\":\"fail\"", Log);
         Assert.Contains("[haptic] notification Error", Log);
