@@ -392,6 +392,7 @@ public class byteDance : MonoBehaviour
     private sealed class LGRewardAdInteractionCallback : ILGRewardAdInteractionCallback
     {
         private byteDance example;
+        private bool rewardVerified;
 
         public LGRewardAdInteractionCallback(byteDance example)
         {
@@ -411,14 +412,18 @@ public class byteDance : MonoBehaviour
         }
 
         /// <summary>
-        /// The reward is granted on close, and OnRewardVerify only logs. gameState("hide") resets
-        /// pacing, and giveReward requests the next rewarded ad.
+        /// The reward is granted on close once OnRewardVerify has verified it; a video closed
+        /// before that only requests the next ad. gameState("hide") resets pacing, and giveReward
+        /// requests the next rewarded ad.
         /// </summary>
         public void OnAdClose()
         {
             Debug.Log("rewardVideoAd close");
             advert.instance.gameState("hide");
-            advert.instance.giveReward();
+            if (rewardVerified)
+                advert.instance.giveReward();
+            else
+                advert.instance.loadRewardedAd();
         }
 
         public void OnVideoComplete()
@@ -434,7 +439,8 @@ public class byteDance : MonoBehaviour
 
         public void OnRewardVerify(bool rewardVerify, int rewardAmount, string rewardName)
         {
-            // Logs only. The reward is handled in OnAdClose.
+            // The reward is handled in OnAdClose.
+            rewardVerified = rewardVerify;
             Debug.Log("verify:" + rewardVerify.ToString() + " amount:" + rewardAmount + " name:" + rewardName);
         }
     }

@@ -14,6 +14,7 @@ public class googleads : MonoBehaviour
     public string interstitialID;
 
     private RewardedAd rewardedAd;
+    private bool rewardEarned;
     private InterstitialAd interstitialAd;
 
     void Awake()
@@ -50,11 +51,19 @@ public class googleads : MonoBehaviour
             eventDictionary["ad_type"] = "Rewarded video";
             analytics.instance.trackEvent("gt_ad_send", eventDictionary, "appsflyer");
 
-            // As in byteDance, the reward is granted on close, and giveReward requests the next ad.
+            // As in byteDance, the reward is granted on close once earned, and giveReward requests
+            // the next ad; an ad closed before that only requests the next one.
             ad.OnAdFullScreenContentClosed += () =>
             {
                 advert.instance.gameState("hide");
-                advert.instance.giveReward();
+                if (rewardEarned)
+                {
+                    advert.instance.giveReward();
+                }
+                else
+                {
+                    advert.instance.loadRewardedAd();
+                }
             };
             rewardedAd = ad;
             advert.instance.rewardedAdLoaded = true;
@@ -65,7 +74,8 @@ public class googleads : MonoBehaviour
     {
         if (rewardedAd != null && rewardedAd.CanShowAd())
         {
-            rewardedAd.Show(reward => Debug.Log("rewarded ad: reward earned"));
+            rewardEarned = false;
+            rewardedAd.Show(reward => rewardEarned = true);
         }
     }
 

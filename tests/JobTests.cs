@@ -250,6 +250,19 @@ public class JobTests : Play
         Assert.True(ES2.Exists("coinBooster"));
         Assert.Equal(1, Saved<int>("rewardedAdWatched"));
         Assert.Equal(2, Count("RewardedAd loaded"));
+        Tap("GameController", "showRewardedAd", "staminaBooster");
+        Game.Command("key Escape");
+        Wait(0.1f);
+        Assert.False(ES2.Exists("staminaBooster"));
+        Assert.Equal(1, Saved<int>("rewardedAdWatched"));
+        Assert.Equal(3, Count("RewardedAd loaded"));
+        Relaunch(chinese: true);
+        Wait(2.5f);
+        Tap("GameController", "showRewardedAd", "staminaBooster");
+        Game.Command("key Escape");
+        Wait(0.1f);
+        Assert.False(ES2.Exists("staminaBooster"));
+        Assert.Equal(2, Count("rewarded video loaded"));
     }
 
     [Fact]

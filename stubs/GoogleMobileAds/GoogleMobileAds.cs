@@ -1,7 +1,8 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): the ad network can't be reached
 // here. Loading answers with an ad for the unit it was given; showing one plays it on the next
-// frame, as the video would: a rewarded ad answers the reward earned, then closed; an
-// interstitial answers closed. An ad shows once. Each step prints a line.
+// frame, as the video would: a rewarded ad answers the reward earned, then closed (closed alone
+// when Back, Escape, is pressed as it plays); an interstitial answers closed. An ad shows once.
+// Each step prints a line.
 using System;
 using UnityEngine;
 
@@ -57,7 +58,10 @@ namespace GoogleMobileAds.Api
             Console.WriteLine($"[Google Mobile Ads] {GetType().Name} shown for {adUnitId}");
             Engine.Post(() =>
             {
-                rewarded?.Invoke();
+                if (!Input.GetKeyDown(KeyCode.Escape))
+                {
+                    rewarded?.Invoke();
+                }
                 OnAdFullScreenContentClosed?.Invoke();
             });
         }

@@ -1,6 +1,7 @@
 // Stand-in for ByteDance's ad network in LightGameSDK (ByteDance.Union): loading answers with a new
 // ad for the code id it was given; showing one plays it on the next frame, as the video would,
-// and tells its interaction callback. A disposed ad doesn't show. Each step prints a line.
+// and tells its interaction callback. Back (Escape) pressed as a rewarded video plays closes it
+// before its end, unverified. A disposed ad doesn't show. Each step prints a line.
 using System;
 using UnityEngine;
 
@@ -139,8 +140,11 @@ namespace ByteDance.Union
         {
             var reward = (LGRewardVideoAdDTO)dto;
             callback.OnAdShow();
-            callback.OnVideoComplete();
-            callback.OnRewardVerify(true, reward.rewardAmount, reward.rewardName);
+            if (!Input.GetKeyDown(KeyCode.Escape))
+            {
+                callback.OnVideoComplete();
+                callback.OnRewardVerify(true, reward.rewardAmount, reward.rewardName);
+            }
             callback.OnAdClose();
         });
     }

@@ -16,7 +16,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        Space
+        Space,
+        Escape
     }
 
     public static class Input
