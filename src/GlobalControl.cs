@@ -979,7 +979,7 @@ public class GlobalControl : MonoBehaviour {
             }
         }
         menuSkinTrialPanel.SetActive(false);
-        // Only skin 16 changes stamina, so it is recalculated only for that skin.
+        // Only skin 16 changes stamina; StartGame works it out again for the trial's skin.
         if (id == 16) {
             stamina = (float)((_gameStats.stamina * (ES2.Exists("equippedMask") ? ES2.Load<int>("equippedMask") == 16 ? 2 : 1 : 1) )* (ES2.Exists("staminaBooster") ? 2 : 1));
             originalStamina = stamina;

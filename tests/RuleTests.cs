@@ -89,6 +89,10 @@ public class RuleTests : Play
         Tap("GameController", "equipMask");
         Tap("GameController", "StartGame");
         Assert.Equal(20, Gc.stamina);
+        Tap("Fader", "Fade", "0");
+        Wait(0.5f);
+        Tap("GameController", "toggleMenuTrial", "5");
+        Assert.Equal(10, Gc.stamina);
     }
 
     [Fact]
