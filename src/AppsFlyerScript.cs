@@ -45,4 +45,9 @@ public class appsFlyerScript : MonoBehaviour
         // The push token is passed to AppsFlyer as the uninstall-tracking token.
         AppsFlyer.updateServerUninstallToken(token.Token);//хватаем push-токен и передаем в аппсфлаер
     }
+
+    void OnDestroy()
+    {
+        FirebaseMessaging.TokenReceived -= OnTokenReceived;
+    }
 }

@@ -232,8 +232,10 @@ public class byteDance : MonoBehaviour
 
     private string GetActivityClassPath(AndroidJavaObject activityObj)
     {
-        AndroidJavaObject component = activityObj.Call<AndroidJavaObject>("getComponentName");
-        return component.Call<string>("getClassName");
+        using (AndroidJavaObject component = activityObj.Call<AndroidJavaObject>("getComponentName"))
+        {
+            return component.Call<string>("getClassName");
+        }
     }
 
     // req Douyin Open Platfrom

@@ -209,7 +209,7 @@ namespace UnityEngine
     }
 
     /// <summary>The Android runtime's objects: the activity answers getComponentName, which answers getClassName.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         private readonly string className;
         private readonly object[] args;
@@ -231,6 +231,11 @@ namespace UnityEngine
                 default:
                     throw new NotSupportedException(className + "." + methodName + ": no Android runtime here");
             }
+        }
+
+        /// <summary>Frees the Java reference; here there is none to free.</summary>
+        public void Dispose()
+        {
         }
     }
 
