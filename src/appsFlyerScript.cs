@@ -20,7 +20,7 @@ public class appsFlyerScript : MonoBehaviour
         {
             instance = this;
         }
-        else if (instance != gameObject)
+        else if (instance != this)
         {
             Destroy(gameObject);
         }
