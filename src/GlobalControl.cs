@@ -160,23 +160,23 @@ public class GlobalControl : MonoBehaviour {
         doneTime = 0f;
         levelCompleted = false;
         // Two separate instances let bomb and jetpack explosions play at the same time.
-        var _ = Instantiate(explosion, Vector3.zero, Quaternion.identity);
-        bombExplosion = _.GetComponent<Explosion>();
-        _ = Instantiate(explosion, Vector3.zero, Quaternion.identity);
-        jetpackExplosion = _.GetComponent<Explosion>();
+        var explosionObject = Instantiate(explosion, Vector3.zero, Quaternion.identity);
+        bombExplosion = explosionObject.GetComponent<Explosion>();
+        explosionObject = Instantiate(explosion, Vector3.zero, Quaternion.identity);
+        jetpackExplosion = explosionObject.GetComponent<Explosion>();
 
         // Setting bounds on sharedMesh changes the mesh asset itself, so every renderer using
         // these meshes gets the new bounds. The cube is 10000 units per side around the mesh
         // origin, so it reaches 5000 units each way, and culling will not hide these objects while
         // the camera is within that range.
-        var v = trampoline.GetComponent<MeshFilter>().sharedMesh;
-        v.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
-        v = bomb.GetComponent<MeshFilter>().sharedMesh;
-        v.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
-        v = jetpack.GetComponent<MeshFilter>().sharedMesh;
-        v.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
-        v = jetpack.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
-        v.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
+        var mesh = trampoline.GetComponent<MeshFilter>().sharedMesh;
+        mesh.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
+        mesh = bomb.GetComponent<MeshFilter>().sharedMesh;
+        mesh.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
+        mesh = jetpack.GetComponent<MeshFilter>().sharedMesh;
+        mesh.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
+        mesh = jetpack.transform.GetChild(0).GetComponent<MeshFilter>().sharedMesh;
+        mesh.bounds = new Bounds (Vector3.zero, Vector3.one * 10000);
         
         _speaker = GetComponent<AudioSource>();
         LoadSettings();
@@ -753,15 +753,14 @@ public class GlobalControl : MonoBehaviour {
         if (money >= _gameStats.powerCost) {
             upgradePanels[1].transform.GetChild(1).GetComponent<Button>().interactable = true;
             notificationBadges[1].SetActive(true);
-            notificationBadges[1].SetActive(true);
             int affordable = 1;
-            double temp = money;
+            double balance = money;
             double cost = _gameStats.powerCost;
-            temp -= cost;
-            while (temp >= 0) {
+            balance -= cost;
+            while (balance >= 0) {
                 notificationBadges[1].transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "" + affordable;
                 cost = _gameStats.basePowerCost * System.Math.Pow(_gameStats.powerCostMultiplier, _gameStats.powerLevel + affordable + 1);
-                temp -= cost;
+                balance -= cost;
                 affordable++;
             }
         }else{
@@ -771,15 +770,14 @@ public class GlobalControl : MonoBehaviour {
         if (money >= _gameStats.rewardCost) {
             upgradePanels[2].transform.GetChild(1).GetComponent<Button>().interactable = true;
             notificationBadges[2].SetActive(true);
-            notificationBadges[2].SetActive(true);
             int affordable = 1;
-            double temp = money;
+            double balance = money;
             double cost = _gameStats.rewardCost;
-            temp -= cost;
-            while (temp >= 0) {
+            balance -= cost;
+            while (balance >= 0) {
                 notificationBadges[2].transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "" + affordable;
                 cost = _gameStats.baseRewardCost * System.Math.Pow(_gameStats.rewardCostMultiplier, _gameStats.rewardLevel + affordable + 1);
-                temp -= cost;
+                balance -= cost;
                 affordable++;
             }
         }else{
@@ -789,15 +787,14 @@ public class GlobalControl : MonoBehaviour {
         if (money >= _gameStats.staminaCost) {
             upgradePanels[0].transform.GetChild(1).GetComponent<Button>().interactable = true;
             notificationBadges[0].SetActive(true);
-            notificationBadges[0].SetActive(true);
             int affordable = 1;
-            double temp = money;
+            double balance = money;
             double cost = _gameStats.staminaCost;
-            temp -= cost;
-            while (temp >= 0) {
+            balance -= cost;
+            while (balance >= 0) {
                 notificationBadges[0].transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "" + affordable;
                 cost = _gameStats.baseStaminaCost * System.Math.Pow(_gameStats.staminaCostMultiplier, _gameStats.staminaLevel + affordable + 1);
-                temp -= cost;
+                balance -= cost;
                 affordable++;
             }
         }else{
@@ -987,8 +984,8 @@ public class GlobalControl : MonoBehaviour {
         StartGame();
     }
 
-    public void showRewardedAd(string param) {
-        advert.instance.showRewardedVideo(param);
+    public void showRewardedAd(string purpose) {
+        advert.instance.showRewardedVideo(purpose);
     }
 
     /// <summary>
@@ -1113,7 +1110,6 @@ public class GlobalControl : MonoBehaviour {
         sharePanel.SetActive(false);
         if (ES2.Exists("freePanda")) {
         dictionary.Clear();
-            dictionary = new Dictionary<string, string>();
             dictionary.Add("lev", curLvl.ToString());
             dictionary.Add("item_type", "money");
             dictionary.Add("item_name", "coin");
@@ -1123,7 +1119,6 @@ public class GlobalControl : MonoBehaviour {
             addMoney(((makeLevelsContinous ? realDistance : distance) * _gameStats.reward) * (ES2.Exists("coinBooster") ? 2 : 1));
         }else{
             dictionary.Clear();
-            dictionary = new Dictionary<string, string>();
             dictionary.Add("lev", curLvl.ToString());
             dictionary.Add("item_type", "Mask");
             dictionary.Add("item_name", "Panda");

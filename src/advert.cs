@@ -61,7 +61,7 @@ public class advert : MonoBehaviour
         // This only turns the buttons on, once rewardedAdReady is false and an ad has loaded.
         // Nothing here hides them again.
         if(gcScript)
-            if (gcScript.rewardedAdReady == false && rewardedAdLoaded == true)
+            if (!gcScript.rewardedAdReady && rewardedAdLoaded)
             {
                 gcScript.rewardedAdReady = true;
                 foreach(GameObject go in gcScript.rewardedAdBtns)
@@ -142,19 +142,19 @@ public class advert : MonoBehaviour
         }
     }
 
-    public void showRewardedVideo(string param1)
+    public void showRewardedVideo(string purpose)
     {
         // The purpose is stored even when no ad is loaded. giveReward later switches on it, so
         // these strings must match its case labels.
-        rewardedVideoFor = param1;
-        if(rewardedAdLoaded == true)
+        rewardedVideoFor = purpose;
+        if(rewardedAdLoaded)
         {
             var eventDictionary = new Dictionary<string, string>();
             eventDictionary["lev"] = gcScript.curLvl.ToString();
             eventDictionary["ad_type"] = "reward video";
-            eventDictionary["ad_position"] = param1;
+            eventDictionary["ad_position"] = purpose;
             // An unrecognised purpose still shows the ad, but the event carries no ad_reason key.
-            switch (param1) {
+            switch (purpose) {
                 case "reward":
                     eventDictionary["ad_reason"] = "Game Over Screen";
                 break;
@@ -225,9 +225,9 @@ public class advert : MonoBehaviour
     /// Only "hide", sent when an ad closes, does anything. It resets both pacing counters, so the
     /// next interstitial waits for the full interval or game-over count again. "show" is ignored.
     /// </summary>
-    public void gameState(string param1)
+    public void gameState(string state)
     {
-        if (param1 == "hide")
+        if (state == "hide")
         {
             timer = 0;
             gameOverCount = 0;
@@ -268,7 +268,7 @@ public class advert : MonoBehaviour
         switch (instance.rewardedVideoFor)
         {
             case "reward":
-                if (instance.gcScript.firstLaunch == true)
+                if (instance.gcScript.firstLaunch)
                 {
                     if (isChineseVersion)
                     {
