@@ -44,7 +44,7 @@ public class analytics : MonoBehaviour
 
             var eventDictionary = new Dictionary<string, string>();
             // The level defaults to 1 when none has been saved yet.
-            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : 1.ToString();
+            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : "1";
             instance.trackEvent("gt_log_in", eventDictionary, "appsflyer");
 
             if (analyticAllowed)
@@ -57,7 +57,7 @@ public class analytics : MonoBehaviour
             analyticAllowed = true;
 
             var eventDictionary = new Dictionary<string, string>();
-            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : 1.ToString();
+            eventDictionary["lev"] = ES2.Exists("level") ? ES2.Load<int>("level").ToString() : "1";
             instance.trackEvent("gt_log_in", eventDictionary, "tiktok");
         }
 

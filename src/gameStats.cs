@@ -106,7 +106,7 @@ public class gameStats : ScriptableObject
         if(ES2.Exists("level"))
         {
             this.level = ES2.Load<int>("level");
-            this.xp = baseXp * Math.Pow((double)xpIncMultiplier, (level + 1));
+            this.xp = baseXp * Math.Pow(xpIncMultiplier, (level + 1));
         }
         else
         {
@@ -126,7 +126,7 @@ public class gameStats : ScriptableObject
             this.powerLevel = ES2.Load<int>("power?tag=level");
             // Cost grows geometrically with level. For example, with multiplier 1.05 at level 2 it
             // is 1000 × 1.05³ ≈ 1157.6.
-            this.powerCost = basePowerCost * Math.Pow((double)powerCostMultiplier, powerLevel + 1);
+            this.powerCost = basePowerCost * Math.Pow(powerCostMultiplier, powerLevel + 1);
 
             // Modes 0 and 1 compound by percentage, and mode 2 adds a fixed step per level.
             if(progressionType != 2)
@@ -151,7 +151,7 @@ public class gameStats : ScriptableObject
         if(ES2.Exists("reward"))
         {
             this.rewardLevel = ES2.Load<int>("reward?tag=level");
-            this.rewardCost = baseRewardCost * Math.Pow((double)rewardCostMultiplier, (rewardLevel + 1));
+            this.rewardCost = baseRewardCost * Math.Pow(rewardCostMultiplier, (rewardLevel + 1));
 
             if(progressionType != 2)
             {
@@ -174,7 +174,7 @@ public class gameStats : ScriptableObject
         if(ES2.Exists("stamina"))
         {
             this.staminaLevel = ES2.Load<int>("stamina?tag=level");
-            this.staminaCost = baseStaminaCost * Math.Pow((double)staminaCostMultiplier, (staminaLevel + 1));
+            this.staminaCost = baseStaminaCost * Math.Pow(staminaCostMultiplier, (staminaLevel + 1));
 
             if(progressionType != 2)
             {

@@ -29,7 +29,7 @@ public class gdpr : MonoBehaviour
         gcScript = GameObject.FindWithTag("GameController").GetComponent<GlobalControl>();
         
         // Tracking defaults to on when no choice has been saved yet.
-        adTracking = ES2.Exists($"gdpr?tag=adTracking") ? ES2.Load<bool>($"gdpr?tag=adTracking") : true;
+        adTracking = ES2.Exists("gdpr?tag=adTracking") ? ES2.Load<bool>("gdpr?tag=adTracking") : true;
         if(adTracking)
         {   
             adToggle.GetChild(0).gameObject.SetActive(true);
@@ -40,7 +40,7 @@ public class gdpr : MonoBehaviour
             adToggle.GetChild(0).gameObject.SetActive(false);
             adToggle.GetChild(1).gameObject.SetActive(true);
         }
-        analyticTracking = ES2.Exists($"gdpr?tag=analyticTracking") ? ES2.Load<bool>($"gdpr?tag=analyticTracking") : true;
+        analyticTracking = ES2.Exists("gdpr?tag=analyticTracking") ? ES2.Load<bool>("gdpr?tag=analyticTracking") : true;
         if(analyticTracking)
         {   
             analyticToggle.GetChild(0).gameObject.SetActive(true);
@@ -57,7 +57,7 @@ public class gdpr : MonoBehaviour
     {
         // The play button stays locked while the main consent toggle is off, and the toggle images
         // follow it.
-        if(playBtn.interactable == true)
+        if(playBtn.interactable)
         {
             playBtn.interactable = false;
             mainToggle.GetChild(0).gameObject.SetActive(false);
@@ -73,15 +73,15 @@ public class gdpr : MonoBehaviour
     public void setGDPR()
     {
         // This is read before the saves below, so it reflects the state before this call.
-        var isPresent = ES2.Exists($"gdpr");
-        ES2.Save<bool>(adTracking, $"gdpr?tag=adTracking");
-        ES2.Save<bool>(analyticTracking, $"gdpr?tag=analyticTracking");
+        var isPresent = ES2.Exists("gdpr");
+        ES2.Save(adTracking, "gdpr?tag=adTracking");
+        ES2.Save(analyticTracking, "gdpr?tag=analyticTracking");
         if(!isPresent)
         {
             fader.gameObject.SetActive(true);
             // The panel is hidden and game services start only once the screen is fully covered,
             // so the switch is not seen.
-            DG.Tweening.Sequence s = DG.Tweening.DOTween.Sequence();
+            Sequence s = DOTween.Sequence();
             s.Append(fader.DOFade(1, 0.25f));
             s.Append(fader.DOFade(0, 0.25f)
                 .OnStart(()=>{
