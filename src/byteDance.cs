@@ -73,14 +73,10 @@ public class byteDance : MonoBehaviour
         AddDataChangeCallback(); 
         // The Android app ID and channel are used whatever the build platform. The iOS fields are
         // not read in this class.
-        var appID = appID_Android;
-        var appVersion = Application.version;
-        var channelName = channelName_Android;
-
         LightGameSDK.Init(new LightGameConfig.Builder()
-               .AppID(appID)
+               .AppID(appID_Android)
                .AppName(Application.productName)
-               .Channel(channelName)
+               .Channel(channelName_Android)
                .Build());
         LightGameSDK.RequestPermissionIfNecessary();
 
@@ -155,10 +151,10 @@ public class byteDance : MonoBehaviour
 
     private sealed class DouYinShareCallback : ILGDouYinShareCallback
     {
-        private byteDance example;
-        internal DouYinShareCallback(byteDance example)
+        private byteDance byteDanceScript;
+        internal DouYinShareCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         // 抖音分享失败，会拉起失败面板
@@ -197,12 +193,12 @@ public class byteDance : MonoBehaviour
 
     private sealed class ScreenRecordCallback : ILGScreenRecordCallback
     {
-        private byteDance example;
-        private LightGameSDK lGSDK;
-        internal ScreenRecordCallback(byteDance example, LightGameSDK lGSDK)
+        private byteDance byteDanceScript;
+        private LightGameSDK lightGameSDK;
+        internal ScreenRecordCallback(byteDance byteDanceScript, LightGameSDK lightGameSDK)
         {
-            this.example = example;
-            this.lGSDK = lGSDK;
+            this.byteDanceScript = byteDanceScript;
+            this.lightGameSDK = lightGameSDK;
         }
 
         public void OnFail(LGScreenRecordResult recordResult)
@@ -325,11 +321,11 @@ public class byteDance : MonoBehaviour
 
     private sealed class LGRewardVideoAdCallback : ILGRewardVideoAdCallback
     {
-        private byteDance example;
+        private byteDance byteDanceScript;
 
-        internal LGRewardVideoAdCallback(byteDance example)
+        internal LGRewardVideoAdCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         public void OnError(int code, string message)
@@ -349,21 +345,21 @@ public class byteDance : MonoBehaviour
             Debug.Log("OnRewardVideoAdLoad");
             // Callbacks are attached before the ad is stored, so events from a later show are
             // always handled.
-            ad.SetInteractionCallback(new LGRewardAdInteractionCallback(this.example));
-            ad.SetDownloadCallback(new LGAppDownloadCallback(this.example));
-            example.lgRewardVideoAd = ad;
+            ad.SetInteractionCallback(new LGRewardAdInteractionCallback(this.byteDanceScript));
+            ad.SetDownloadCallback(new LGAppDownloadCallback(this.byteDanceScript));
+            byteDanceScript.lgRewardVideoAd = ad;
    
             // advert.Update turns this flag into visible reward buttons.
             advert.instance.rewardedAdLoaded = true;
-            Debug.Log("type:" + example.lgRewardVideoAd.GetInteractionType());
+            Debug.Log("type:" + byteDanceScript.lgRewardVideoAd.GetInteractionType());
         }
     }
     private sealed class LGFullScreenVideoAdCallback : ILGFullScreenVideoAdCallback
     {
-        private byteDance example;
-        internal LGFullScreenVideoAdCallback(byteDance example)
+        private byteDance byteDanceScript;
+        internal LGFullScreenVideoAdCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         public void OnError(int code, string message)
@@ -382,23 +378,23 @@ public class byteDance : MonoBehaviour
             analytics.instance.trackEvent("gt_ad_send", eventDictionary, "tiktok");
 
             Debug.Log("OnFullScreenAdLoad");
-            ad.SetInteractionCallback(new LGFullScreenAdInteractionCallback(this.example));
-            ad.SetDownloadCallback(new LGAppDownloadCallback(this.example));
+            ad.SetInteractionCallback(new LGFullScreenAdInteractionCallback(this.byteDanceScript));
+            ad.SetDownloadCallback(new LGAppDownloadCallback(this.byteDanceScript));
             // advert is not told about this load. showInterstitial relies on
             // ShowFullScreenVideoAd's null check when nothing has loaded.
-            example.lgFullScreenVideoAd = ad;
-            Debug.Log("type:" + example.lgFullScreenVideoAd.GetInteractionType());
+            byteDanceScript.lgFullScreenVideoAd = ad;
+            Debug.Log("type:" + byteDanceScript.lgFullScreenVideoAd.GetInteractionType());
         }
     }
 
     private sealed class LGRewardAdInteractionCallback : ILGRewardAdInteractionCallback
     {
-        private byteDance example;
+        private byteDance byteDanceScript;
         private bool rewardVerified;
 
-        public LGRewardAdInteractionCallback(byteDance example)
+        public LGRewardAdInteractionCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         public void OnAdShow()
@@ -494,11 +490,11 @@ public class byteDance : MonoBehaviour
 
     private sealed class LGFullScreenAdInteractionCallback : ILGFullScreenVideoAdInteractionCallback
     {
-        private byteDance example;
+        private byteDance byteDanceScript;
 
-        public LGFullScreenAdInteractionCallback(byteDance example)
+        public LGFullScreenAdInteractionCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         public void OnAdShow()
@@ -541,12 +537,12 @@ public class byteDance : MonoBehaviour
 
     private sealed class LGAppDownloadCallback : ILGAppDownloadCallback
     {
-        private byteDance example;
+        private byteDance byteDanceScript;
 
         public
-        LGAppDownloadCallback(byteDance example)
+        LGAppDownloadCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         public void OnIdle()
@@ -592,11 +588,11 @@ public class byteDance : MonoBehaviour
 
     private sealed class LGDataChangeCallback : ILGLogDataChangeCallback
     {
-        private byteDance example;
+        private byteDance byteDanceScript;
 
-        public LGDataChangeCallback(byteDance example)
+        public LGDataChangeCallback(byteDance byteDanceScript)
         {
-            this.example = example;
+            this.byteDanceScript = byteDanceScript;
         }
 
         /// <summary>
